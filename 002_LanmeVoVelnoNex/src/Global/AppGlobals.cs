@@ -1,0 +1,60 @@
+namespace LanmeVo.VelnoNex.Global
+{
+    /// <summary>
+    /// Class of global functions.
+    /// </summary>
+    public static class AppGlobals
+    {
+        /// <summary>
+        /// The logger and the file settings are both created on first access to their properties,
+        /// not when the type is loaded.
+        /// </summary>
+        private static RalriZaLogger FGlobalLogger;
+
+        private static RalriZaGlobalFilesSettings f_GlobalFilesSettings;
+
+        /// <summary>
+        /// Global service system logger.
+        /// </summary>
+        public static RalriZaLogger Log
+        {
+            get
+            {
+                if (FGlobalLogger == null)
+                {
+                    InitializeLogger();
+                }
+
+                return FGlobalLogger;
+            }
+        }
+
+        /// <summary>
+        /// Files settings.
+        /// </summary>
+        public static RalriZaGlobalFilesSettings GlobalFilesSettings
+        {
+            get
+            {
+                if (f_GlobalFilesSettings == null)
+                {
+                    f_GlobalFilesSettings = new RalriZaGlobalFilesSettings();
+                }
+
+                return f_GlobalFilesSettings;
+            }
+        }
+
+        
+        /// <summary>
+        /// AutoStartStopMarks is set before Start, so the logger runs with it already off. Callers
+        /// always receive a started logger.
+        /// </summary>
+        private static void InitializeLogger()
+        {
+            FGlobalLogger = new RalriZaLogger();
+            FGlobalLogger.AutoStartStopMarks = false;
+            FGlobalLogger.Start();
+        }
+    }
+}
