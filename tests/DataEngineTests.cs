@@ -177,7 +177,7 @@ namespace LanmeVo.Tests
 
             AppSettings lSettings = new AppSettings();
             lSettings.DefaultBrowserIdent = BrowserInstaller.OneIdent;
-            lSettings.Save(Path.Combine(lFolder, "Settings.xml"));
+            lSettings.Save(Path.Combine(lFolder, LanmeVo.BrowserSwitcher.HttpProcessor.Program.SettingsFilename));
             Assert.Equal("browser-one: https://example.net/\n", RunProcessor(FFolder, "https://example.net/"));
         }
     }
