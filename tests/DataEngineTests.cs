@@ -29,11 +29,15 @@ namespace LanmeVo.Tests
             return lRule;
         }
 
+        private static void SetAndClose(RegistryKey aKey, string aName, string aValue)
+        {
+            aKey.SetValue(aName, aValue);
+            aKey.Close();
+        }
+
         private static void SetHttpCommand(string aCommand)
         {
-            RegistryKey lKey = Registry.ClassesRoot.CreateSubKey(@"http\shell\open\command");
-            lKey.SetValue(null, aCommand);
-            lKey.Close();
+            SetAndClose(Registry.ClassesRoot.CreateSubKey(@"http\shell\open\command"), null, aCommand);
         }
 
         [Fact]
@@ -61,6 +65,22 @@ namespace LanmeVo.Tests
             finally
             {
                 SetHttpCommand(lTwo.UrlCommandLine);
+            }
+
+            // A quoted start command is not quoted again; URL associations without http are passed over.
+            RegistryKey lKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Clients\StartMenuInternet\" + BrowserInstaller.OneIdent, true);
+            try
+            {
+                SetAndClose(lKey.CreateSubKey(@"shell\open\command"), null, "\"" + StubPath("browser-one") + "\"");
+                SetAndClose(lKey.CreateSubKey(@"Capabilities\URLAssociations"), "https", BrowserInstaller.TwoProgId);
+                lEngine.FillBrowsers();
+                Assert.Equal("\"" + StubPath("browser-one") + "\" \"%1\"", lEngine.GetBrowserByIdent(BrowserInstaller.OneIdent).UrlCommandLine);
+            }
+            finally
+            {
+                lKey.DeleteSubKeyTree("Capabilities");
+                SetAndClose(lKey.CreateSubKey(@"shell\open\command"), null, StubPath("browser-one"));
+                lKey.Close();
             }
         }
 

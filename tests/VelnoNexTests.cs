@@ -50,7 +50,8 @@ namespace LanmeVo.Tests
             protected override void DoWork()
             {
                 WorkThreadId = Thread.CurrentThread.ManagedThreadId;
-                while (CanRun)
+                // Gives up after five seconds, so a lost stop request ends the work too.
+                for (int i = 0; CanRun && (i < 500); i++)
                 {
                     Thread.Sleep(10);
                 }
@@ -81,6 +82,13 @@ namespace LanmeVo.Tests
             Assert.True(lWorker.AfterWorkDone);
             Assert.Equal(lWorker.ThreadID, lWorker.WorkThreadId);
             Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, lWorker.WorkThreadId);
+
+            // Stopped before its thread has begun: the stop still holds and the wait covers the work.
+            Worker lEarly = new Worker();
+            lEarly.Start();
+            lEarly.StopWithWaiting(10);
+            Assert.True(lEarly.AfterWorkDone);
+            Assert.True(lEarly.SawNeedExit);
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace LanmeVo.BrowserSwitcher.DataEngine {
       string lCommandLine = UrlCommandLine;
 
       // The executable is split from its arguments: from inside the leading quotes, else up to the
-      // first space; a command with neither has no split point.
+      // first space; a command with neither is all executable, with no arguments.
       if (lCommandLine[0] == '"') {
         lCommandLine = lCommandLine.Remove(0, 1);
         i = lCommandLine.IndexOf('"');
@@ -26,8 +26,11 @@ namespace LanmeVo.BrowserSwitcher.DataEngine {
         i = lCommandLine.IndexOf(' ');
       }
 
-      string lArgs = lCommandLine.Substring(i +1).Trim();
-      lCommandLine = lCommandLine.Remove(i);
+      string lArgs = "";
+      if (i >= 0) {
+        lArgs = lCommandLine.Substring(i +1).Trim();
+        lCommandLine = lCommandLine.Remove(i);
+      }
       // Quotes inside the URL become %22 so they cannot end the quoted argument early.
       lArgs = lArgs.Replace("%1", aURL == null ? null : aURL.Replace("\"", "%22"));
 

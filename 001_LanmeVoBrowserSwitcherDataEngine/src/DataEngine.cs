@@ -121,7 +121,7 @@ namespace LanmeVo.BrowserSwitcher.DataEngine {
           // Prefer the command registered for the browser's http ProgID, since it already carries
           // the URL placeholder.
           lRegKey = lBrowserRegKey.OpenSubKey(@"Capabilities\URLAssociations\");
-          if (lRegKey != null) {
+          if ((lRegKey != null) && (lRegKey.GetValue("http") != null)) {
             lValueStr = lRegKey.GetValue("http").ToString();
             lRegKey = Registry.ClassesRoot.OpenSubKey(lValueStr + @"\shell\open\command");
             if (lRegKey != null) {
@@ -134,9 +134,9 @@ namespace LanmeVo.BrowserSwitcher.DataEngine {
           if (lBrowser.UrlCommandLine == null) {
             lBrowser.UrlCommandLine = lBrowser.StartCommandLine;
             if (lBrowser.UrlCommandLine[0] != '"') {
-              lBrowser.UrlCommandLine = "\"" + lBrowser.UrlCommandLine;
+              lBrowser.UrlCommandLine = "\"" + lBrowser.UrlCommandLine + "\"";
             }
-            lBrowser.UrlCommandLine = lBrowser.UrlCommandLine + "\" \"%1\"";
+            lBrowser.UrlCommandLine = lBrowser.UrlCommandLine + " \"%1\"";
           }
           lBrowser.UrlCommandLine = lBrowser.UrlCommandLine.Trim();
 

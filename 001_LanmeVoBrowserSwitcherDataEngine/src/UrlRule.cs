@@ -36,9 +36,9 @@ namespace LanmeVo.BrowserSwitcher.DataEngine {
       string lExpr = this.FExpression;
 
       if (!this.FIsRegExp) {
-        // Wildcard form: only * and ? are translated, other characters keep regex meaning, so
-        // "a.com" also matches "abc.com"; anchored to the whole URL.
-        lExpr = "^" + lExpr.Replace("*", ".*").Replace("?", ".") + "$";
+        // Wildcard form: only * and ? are translated, other characters match themselves; anchored
+        // to the whole URL.
+        lExpr = "^" + Regex.Escape(lExpr).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
       }
 
       return Regex.IsMatch(aURL, lExpr);

@@ -62,14 +62,14 @@ namespace LanmeVo.VelnoNex
         }
 
         public void Start() {
+            FNeedExit = false;
+            FIsRunning = true;
             Thread LT = new Thread(DoWorkWrapper);
             LT.Start();
             f_ThreadID = LT.ManagedThreadId;
         }
 
         private void DoWorkWrapper() {
-            FNeedExit = false;
-            FIsRunning = true;
             DoBeforeWork();
 
             DoWork();

@@ -11,6 +11,8 @@ namespace LanmeVo.VelnoNex.Global
         /// </summary>
         private static RalriZaLogger FGlobalLogger;
 
+        private static readonly object FLoggerLock = new object();
+
         private static RalriZaGlobalFilesSettings f_GlobalFilesSettings;
 
         /// <summary>
@@ -20,9 +22,12 @@ namespace LanmeVo.VelnoNex.Global
         {
             get
             {
-                if (FGlobalLogger == null)
+                lock (FLoggerLock)
                 {
-                    InitializeLogger();
+                    if (FGlobalLogger == null)
+                    {
+                        InitializeLogger();
+                    }
                 }
 
                 return FGlobalLogger;
