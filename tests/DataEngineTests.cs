@@ -29,15 +29,9 @@ namespace LanmeVo.Tests
             return lRule;
         }
 
-        private static void SetAndClose(RegistryKey aKey, string aName, string aValue)
-        {
-            aKey.SetValue(aName, aValue);
-            aKey.Close();
-        }
-
         private static void SetHttpCommand(string aCommand)
         {
-            SetAndClose(Registry.ClassesRoot.CreateSubKey(@"http\shell\open\command"), null, aCommand);
+            BrowserInstaller.SetAndClose(Registry.ClassesRoot.CreateSubKey(@"http\shell\open\command"), null, aCommand);
         }
 
         [Fact]
@@ -71,15 +65,15 @@ namespace LanmeVo.Tests
             RegistryKey lKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Clients\StartMenuInternet\" + BrowserInstaller.OneIdent, true);
             try
             {
-                SetAndClose(lKey.CreateSubKey(@"shell\open\command"), null, "\"" + StubPath("browser-one") + "\"");
-                SetAndClose(lKey.CreateSubKey(@"Capabilities\URLAssociations"), "https", BrowserInstaller.TwoProgId);
+                BrowserInstaller.SetAndClose(lKey.CreateSubKey(@"shell\open\command"), null, "\"" + StubPath("browser-one") + "\"");
+                BrowserInstaller.SetAndClose(lKey.CreateSubKey(@"Capabilities\URLAssociations"), "https", BrowserInstaller.TwoProgId);
                 lEngine.FillBrowsers();
                 Assert.Equal("\"" + StubPath("browser-one") + "\" \"%1\"", lEngine.GetBrowserByIdent(BrowserInstaller.OneIdent).UrlCommandLine);
             }
             finally
             {
                 lKey.DeleteSubKeyTree("Capabilities");
-                SetAndClose(lKey.CreateSubKey(@"shell\open\command"), null, StubPath("browser-one"));
+                BrowserInstaller.SetAndClose(lKey.CreateSubKey(@"shell\open\command"), null, StubPath("browser-one"));
                 lKey.Close();
             }
         }

@@ -43,7 +43,7 @@ namespace LanmeVo.Tests
 
         private class Worker : RalriZaBaseThread
         {
-            public int WorkThreadId;
+            public volatile int WorkThreadId;
             public bool SawNeedExit;
             public bool AfterWorkDone;
 
@@ -70,7 +70,8 @@ namespace LanmeVo.Tests
         {
             Worker lWorker = new Worker();
             lWorker.Start();
-            while (!lWorker.IsRunning)
+            // Waits until DoWork has begun, so this stop finds the work running.
+            while (lWorker.WorkThreadId == 0)
             {
                 Thread.Sleep(10);
             }

@@ -40,7 +40,7 @@ namespace LanmeVo.Stubs {
     /// <summary>
     /// A key is written to the registry's store when it is closed.
     /// </summary>
-    private static void SetAndClose(RegistryKey aKey, string aName, string aValue) {
+    public static void SetAndClose(RegistryKey aKey, string aName, string aValue) {
       aKey.SetValue(aName, aValue);
       aKey.Close();
     }
