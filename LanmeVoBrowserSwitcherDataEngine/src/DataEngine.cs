@@ -6,7 +6,6 @@ using LanmeVo.VelnoNex;
 
 using Microsoft.Win32;
 using System.Security.AccessControl;
-using T = System.Environment;
 
 namespace LanmeVo.BrowserSwitcher.DataEngine {
   /// <summary>
@@ -296,7 +295,7 @@ namespace LanmeVo.BrowserSwitcher.DataEngine {
       lSecurity = new RegistrySecurity();
       lSecurity.AddAccessRule(
         new RegistryAccessRule(
-        T.UserDomainName + @"\" + T.UserName,
+        System.Environment.UserDomainName + @"\" + System.Environment.UserName,
         RegistryRights.FullControl,
         AccessControlType.Allow));
 
