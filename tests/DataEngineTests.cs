@@ -164,7 +164,7 @@ namespace LanmeVo.Tests
         /// </summary>
         private static string RunProcessor(string aConfigHome, string aURL)
         {
-            ProcessStartInfo lInfo = new ProcessStartInfo("mono", "\"" + StubPath("LanmeVoHttpProcessor.exe") + "\" \"" + aURL + "\"");
+            ProcessStartInfo lInfo = new ProcessStartInfo("mono", "\"" + StubPath(Engine.ProcessorName) + "\" \"" + aURL + "\"");
             lInfo.UseShellExecute = false;
             lInfo.RedirectStandardOutput = true;
             lInfo.EnvironmentVariables["XDG_CONFIG_HOME"] = aConfigHome;

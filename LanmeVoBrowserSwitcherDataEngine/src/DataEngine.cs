@@ -275,7 +275,7 @@ namespace LanmeVo.BrowserSwitcher.DataEngine {
         "\"" +
         Path.GetDirectoryName(exePath) +
         Path.DirectorySeparatorChar +
-        @"LanmeVoHttpProcessor.exe"" ""%1""";
+        ProcessorName + @""" ""%1""";
       RegistrySecurity lSecurity;
 
       lReg = lRegKey.CreateSubKey(@"shell\open\command");
@@ -367,7 +367,7 @@ namespace LanmeVo.BrowserSwitcher.DataEngine {
           "\"" +
           Path.GetDirectoryName(exePath) +
           Path.DirectorySeparatorChar +
-          @"LanmeVoHttpProcessor.exe"" ""%1""";
+          ProcessorName + @""" ""%1""";
         lRegKey.SetValue(null, lRegValue);
         lRegKey = lReg.OpenSubKey("shell", true);
         // Sets "open" as the default verb of the shell key.
@@ -396,7 +396,7 @@ namespace LanmeVo.BrowserSwitcher.DataEngine {
         "\"" +
         Path.GetDirectoryName(exePath) +
         Path.DirectorySeparatorChar +
-        @"LanmeVoHttpProcessor.exe"" ""%1""";
+        ProcessorName + @""" ""%1""";
       lRegKey.SetValue(null, lRegValue);
       lRegKey = lReg.OpenSubKey("shell", true);
       lRegKey.SetValue(null, @"open");
