@@ -169,7 +169,7 @@ namespace LanmeVo.VelnoNex {
             LWriter.WriteStartElement("SECTIONS");
 
             for (Int32 i = 0; i < FSections.Count; i++) {
-                LCurSection = (Section)FSections[i];
+                LCurSection = FSections[i];
                 LWriter.WriteStartElement("SECTION");
                 LWriter.WriteAttributeString("Name", LCurSection.Name);
                 for (Int32 j = 0; j < LCurSection.Values.Count; j++) {
