@@ -12,7 +12,7 @@ namespace LanmeVo.VelnoNex
     {
         private volatile bool FNeedExit;
         private volatile bool FIsRunning;
-        private Int32 f_ThreadID;
+        private Int32 FThreadID;
 
         
 
@@ -28,7 +28,7 @@ namespace LanmeVo.VelnoNex
         public Int32 ThreadID
         {
             get { 
-                return f_ThreadID; 
+                return FThreadID; 
             }
         }
 
@@ -64,9 +64,9 @@ namespace LanmeVo.VelnoNex
         public void Start() {
             FNeedExit = false;
             FIsRunning = true;
-            Thread LT = new Thread(DoWorkWrapper);
-            LT.Start();
-            f_ThreadID = LT.ManagedThreadId;
+            Thread LThread = new Thread(DoWorkWrapper);
+            LThread.Start();
+            FThreadID = LThread.ManagedThreadId;
         }
 
         private void DoWorkWrapper() {

@@ -13,7 +13,7 @@ namespace LanmeVo.VelnoNex.Global
 
         private static readonly object FLoggerLock = new object();
 
-        private static RalriZaGlobalFilesSettings f_GlobalFilesSettings;
+        private static RalriZaGlobalFilesSettings FGlobalFilesSettings;
 
         /// <summary>
         /// Global service system logger.
@@ -41,12 +41,12 @@ namespace LanmeVo.VelnoNex.Global
         {
             get
             {
-                if (f_GlobalFilesSettings == null)
+                if (FGlobalFilesSettings == null)
                 {
-                    f_GlobalFilesSettings = new RalriZaGlobalFilesSettings();
+                    FGlobalFilesSettings = new RalriZaGlobalFilesSettings();
                 }
 
-                return f_GlobalFilesSettings;
+                return FGlobalFilesSettings;
             }
         }
 
